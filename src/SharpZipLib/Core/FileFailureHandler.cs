@@ -1,0 +1,9 @@
+using System;
+
+namespace SharpZipLib.Core
+{
+  /// <summary>
+  /// Delegate invoked when a file failure is detected.
+  /// </summary>
+  public delegate void FileFailureHandler(object sender, ScanFailureEventArgs e);
+}

@@ -1,0 +1,7 @@
+namespace SharpZipLib.Core
+{
+  /// <summary>
+  /// Directory processing delegate
+  /// </summary>
+  public delegate void ProcessDirectoryHandler(object sender, DirectoryEventArgs e);
+}

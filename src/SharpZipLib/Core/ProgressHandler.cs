@@ -1,0 +1,7 @@
+namespace SharpZipLib.Core
+{
+  /// <summary>
+  /// The handler invoked during processing.
+  /// </summary>
+  public delegate void ProgressHandler(object sender, ProgressEventArgs e);
+}
