@@ -8,7 +8,7 @@ namespace BridaDor.Clients {
     using System.Windows.Forms;
     using System.IO;
     using System.Text.RegularExpressions;
-    using SharpZipLib.Zip;
+    using ICSharpCode.SharpZipLib.Zip;
     using BridaDor.Properties;
 
 	/// <summary>

@@ -1,3 +1,5 @@
+using ICSharpCode.SharpZipLib.Core;
+
 namespace SharpZipLib.Core
 {
   /// <summary>
