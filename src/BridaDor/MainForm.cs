@@ -78,7 +78,7 @@ namespace BridaDor
 		private void ContinueClick(object sender, EventArgs e)
 		{
 			var brireraPath = Properties.Settings.Default.BrireraProPath;
-			if (brireraPath[0] == '\\') brireraPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), brireraPath.Substring(1));
+			if (brireraPath.StartsWith("\\")) brireraPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), brireraPath.Substring(1));
 			if (!File.Exists(brireraPath)) brireraPath = Path.Combine(Application.StartupPath, "Brirera.exe");
 			if (!File.Exists(brireraPath)) {
 				if (DialogResult.OK != MessageBox.Show(this, "Brirera Pro could not be found. Would you like to find it now?", "Brirera Pro not found", MessageBoxButtons.OKCancel)) return;

@@ -108,7 +108,7 @@ namespace BridaDor
 					for( int i = 0; i != revisions.Count; i++ )
 					{
 						var macro = revisions[i];
-						if( macro.Name == changelogNode.Attributes["Macro"].Value && macro.Revision == long.Parse( changelogNode.Attributes["Revision"].Value ) )
+						if( macro.Name == changelogNode.Attributes["Macro"].Value.ToUpper() && macro.Revision == long.Parse( changelogNode.Attributes["Revision"].Value ) )
 							macro.Changelog = changelogNode.InnerText;
 					}
 				}
