@@ -48,6 +48,13 @@ namespace BridaDor.Tests
 				AssertDownloaded( target, 11 );
 				// A hidden revision is not offered for download.
 				Assert.Throws<ArgumentException>( () => serverFile.DownloadMacro( new MacroInfo( "QUOKKA", 13, DateTime.MinValue, true ), target + "13" ) );
+
+				// A release downloaded again onto the same path replaces the earlier file.
+				File.WriteAllText( Path.Combine( repository, "BridaDor.exe" ), "release 1.2.3.4" );
+				var release = Path.Combine( TempFolder.Create(), "BridaDor.exe" );
+				client.DownloadFile( "BridaDor.exe", release );
+				client.DownloadFile( "BridaDor.exe", release );
+				Assert.Equal( "release 1.2.3.4", File.ReadAllText( release ) );
 			}
 		}
 

@@ -162,7 +162,7 @@ namespace BridaDor.Clients
         public void DownloadFile(string subFile, string localPath, long revision = Int64.MaxValue)
         {
             string remotePath = Path.Combine(_targetPath, subFile.Replace('/', '\\'));
-            File.Copy(remotePath, localPath);
+            File.Copy(remotePath, localPath, true);
         }
 
         public string LoadFile(string subFile, long revision = Int64.MaxValue)
