@@ -201,9 +201,8 @@ namespace BridaDor
         /// <param name="macroName">The name of a macro to remove.</param>
         public void RemoveMacro(string macroName)
         {
-            // The key is not upper-cased here, so the name must be passed in its stored case.
             // Installation and use-log entries for the macro are left in place.
-            _macros.Remove(macroName);
+            _macros.Remove(macroName.ToUpper());
         }
 
         /// <summary>
@@ -320,11 +319,11 @@ namespace BridaDor
         public MacroInfo GetInstalledMacro(string macroName)
         {
             InstallationInfo value;
-            // Every installed name is assumed to also have revisions in _macros, otherwise the
-            // indexer throws KeyNotFoundException. Find returns null when no stored revision
-            // matches the installed one.
-            if (_installations.TryGetValue(macroName.ToUpper(), out value))
-                return _macros[macroName.ToUpper()].Find(m => m.Name == value.Macro && m.Revision == value.Revision);
+            List<MacroInfo> list;
+            // Returns null when the installed name has no stored revisions or none matches the
+            // installed one.
+            if (_installations.TryGetValue(macroName.ToUpper(), out value) && _macros.TryGetValue(macroName.ToUpper(), out list))
+                return list.Find(m => m.Name == value.Macro && m.Revision == value.Revision);
             return null;
         }
 

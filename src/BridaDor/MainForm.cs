@@ -231,7 +231,8 @@ namespace BridaDor
 			if (serverFile.LatestRelease > Assembly.GetEntryAssembly().GetName().Version)
 				if (DialogResult.Yes == ShowMessageBox("A new version of this software is available. Would you like to download and install it now?", "Installation", MessageBoxButtons.YesNo, MessageBoxIcon.Question)) {
 					try {
-						var path = Path.Combine(Path.GetTempPath(), _exeName);
+						var path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), _exeName);
+						Directory.CreateDirectory(Path.GetDirectoryName(path));
 						serverFile.Client.DownloadFile(_exeName, path, long.MaxValue);
 						if (_mutex != null) _mutex.Close();
 						_cancelled = true;

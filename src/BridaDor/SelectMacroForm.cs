@@ -49,10 +49,13 @@ namespace BridaDor
 			this.InitializeComponent();
 
 			// Uninstall All is enabled only when the local list yields at least one entry.
-			foreach( var pair in localMacros )
+			if( localMacros != null )
 			{
-				this._buttonUninstallAll.Enabled = true;
-				break;
+				foreach( var pair in localMacros )
+				{
+					this._buttonUninstallAll.Enabled = true;
+					break;
+				}
 			}
 
 			// Local entries go in first, so a remote entry with equal content to a local one is

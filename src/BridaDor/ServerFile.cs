@@ -208,7 +208,8 @@ namespace BridaDor
 				throw new ArgumentException();
 
 			List<MacroInfo> revisions;
-			if( this._macros.TryGetValue( name.ToUpper(), out revisions ) )
+			// A name whose revisions are all hidden has an empty list and gets null.
+			if( this._macros.TryGetValue( name.ToUpper(), out revisions ) && 0 < revisions.Count )
 			{
 				// Sorts the stored list in place and returns its first entry.
 				revisions.Sort( MacroInfo.Comparison );

@@ -42,6 +42,8 @@ namespace BridaDor.Tests
 					Assert.True( ( (MacroInfo)Find<TreeView>( dialog, "_treeViewMacros" ).Nodes[1].Nodes[0].Tag ).Remote );
 					Assert.False( Find<Button>( dialog, "_buttonUninstallAll" ).Enabled );
 				}
+				using( var dialog = new SelectMacroForm( empty, () => { }, null, serverFile.Macros ) )
+					Assert.False( Find<Button>( dialog, "_buttonUninstallAll" ).Enabled );
 			}
 		}
 

@@ -81,6 +81,9 @@ namespace BridaDor.Tests
 			Assert.Equal( new[] { 11L, 12L }, reloaded.UseLogs.Select( log => log.Revision ) );
 			Assert.Equal( 12, reloaded.GetInstalledMacro( "QUOKKA" ).Revision );
 			Assert.Equal( new[] { "User Procedures/A", "User Procedures/B" }, reloaded.GetInstalledFolderList( "QUOKKA" ) );
+			// An installed macro whose revisions are gone has no installed revision to give.
+			reloaded.RemoveMacro( "QUOKKA" );
+			Assert.Null( reloaded.GetInstalledMacro( "QUOKKA" ) );
 			reloaded.RemoveInstallation( "quokka" );
 			Assert.False( reloaded.IsInstalled( "QUOKKA" ) );
 			Assert.Null( reloaded.GetInstalledFolderList( "QUOKKA" ) );

@@ -28,6 +28,8 @@ namespace BridaDor.Tests
 		public void FilesystemRepositoryListsAndCopiesRevisions()
 		{
 			var repository = TestRepository.Create();
+			// Another folder whose name merely ends like a revision folder is no revision.
+			Directory.CreateDirectory( Path.Combine( repository, "OLD QUOKKA (0000020)" ) );
 			using( var form = new Form() )
 			using( var client = RepositoryClient.Create( form, ClientType.Filesystem, repository ) )
 			{
@@ -55,6 +57,11 @@ namespace BridaDor.Tests
 				client.DownloadFile( "BridaDor.exe", release );
 				client.DownloadFile( "BridaDor.exe", release );
 				Assert.Equal( "release 1.2.3.4", File.ReadAllText( release ) );
+
+				// With every revision hidden, no newest revision is offered.
+				var macrosXml = Path.Combine( repository, "Macros.xml" );
+				File.WriteAllText( macrosXml, File.ReadAllText( macrosXml ).Replace( "Below=\"11\"", "Below=\"14\"" ) );
+				Assert.Null( new ServerFile( RepositoryClient.Create( form, ClientType.Filesystem, repository ) ).GetNewestMacroRevision( "QUOKKA" ) );
 			}
 		}
 
@@ -120,6 +127,10 @@ namespace BridaDor.Tests
 		public void GitHubRepositoryDownloadsTheRevisionTree()
 		{
 			var repository = TestRepository.Create();
+			// More files in one folder than WaitHandle.WaitAll can wait for.
+			var data = Path.Combine( repository, MacroInfo.GetDirectoryName( "QUOKKA", 12 ), "User Procedures", "Quokka", "Data" );
+			for( int i = 0; i != 65; i++ )
+				File.WriteAllText( Path.Combine( data, "Table " + i + ".txt" ), i.ToString() );
 			var arguments = "\"" + LocalServer.StubPath( "stubs/github/server.py" ) + "\" {0} \"" + repository + "\"";
 			using( var server = new LocalServer( arguments ) )
 			using( var form = new Form() )
@@ -131,6 +142,13 @@ namespace BridaDor.Tests
 				var target = Path.Combine( TempFolder.Create(), "copy" );
 				serverFile.DownloadMacro( new MacroInfo( "QUOKKA", 12, DateTime.MinValue, true ), target );
 				AssertDownloaded( target, 12 );
+				Assert.Equal( 66, Directory.GetFiles( Path.Combine( target, "User Procedures", "Quokka", "Data" ) ).Length );
+
+				// A cancel while files download fails the download and removes what was written.
+				client.Notify += ( sender, e ) => { if( e.FullPath.EndsWith( ".ipf" ) ) e.Cancel(); };
+				var canceled = Path.Combine( TempFolder.Create(), "canceled" );
+				Assert.Throws<OperationCanceledException>( () => serverFile.DownloadMacro( new MacroInfo( "QUOKKA", 11, DateTime.MinValue, true ), canceled ) );
+				Assert.False( Directory.Exists( canceled ) );
 			}
 		}
 

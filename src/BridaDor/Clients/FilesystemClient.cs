@@ -82,7 +82,7 @@ namespace BridaDor.Clients
                 // every "sub (NNNNNNN)" folder; each match holds only that name part, not the full
                 // path.
                 string all_paths = String.Join(Environment.NewLine, Directory.GetDirectories(_targetPath));
-                MatchCollection mc = Regex.Matches(all_paths, sub + "\\s\\(\\d\\d\\d\\d\\d\\d\\d\\)",
+                MatchCollection mc = Regex.Matches(all_paths, "(?<=[\\\\/])" + Regex.Escape(sub) + "\\s\\(\\d\\d\\d\\d\\d\\d\\d\\)",
                     RegexOptions.IgnoreCase | RegexOptions.Singleline);
                 foreach (Match m in mc)
                 {

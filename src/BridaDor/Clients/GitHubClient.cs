@@ -80,9 +80,8 @@ namespace BridaDor.Clients {
 					this.LoadRootPage();
 				}
 				// Matches title attributes such as title="SUB (0001234)": exactly seven digits in
-				// parentheses. The sub name is inserted unescaped, so regex characters in it
-				// change the pattern.
-				foreach (Match match in Regex.Matches(this._rootContent, "title=\"" + sub + "\\s\\(\\d\\d\\d\\d\\d\\d\\d\\)\"", RegexOptions.Singleline | RegexOptions.IgnoreCase)) {
+				// parentheses.
+				foreach (Match match in Regex.Matches(this._rootContent, "title=\"" + Regex.Escape(sub) + "\\s\\(\\d\\d\\d\\d\\d\\d\\d\\)\"", RegexOptions.Singleline | RegexOptions.IgnoreCase)) {
 					string line = match.Value;
 					// Strips the leading title=" (7 characters) and the trailing quote, leaving
 					// e.g. SUB (0001234).
@@ -233,7 +232,7 @@ namespace BridaDor.Clients {
 				return this._cache[target];
 			}
 			string content;
-			using (StreamReader reader = new StreamReader(this.AcquireResponse(target).GetResponseStream(), Encoding.ASCII)) {
+			using (StreamReader reader = new StreamReader(this.AcquireResponse(target).GetResponseStream(), Encoding.UTF8)) {
 				content = reader.ReadToEnd();
 			}
 			if (string.IsNullOrEmpty(content)) {
@@ -390,12 +389,27 @@ namespace BridaDor.Clients {
 		private void ParallelFileDownload(List<WaitHandle> container, List<string> files, Action<string> action) {
 			if (files.Count > 0) {
 				container.Clear();
+				List<IAsyncResult> results = new List<IAsyncResult>();
 				foreach (string file in files) {
-					container.Add(action.BeginInvoke(file, null, null).AsyncWaitHandle);
+					IAsyncResult result = action.BeginInvoke(file, null, null);
+					results.Add(result);
+					container.Add(result.AsyncWaitHandle);
 				}
-				// WaitHandle.WaitAll accepts at most 64 handles and cannot be used on an STA
-				// thread. An exception thrown inside a delegate is not passed on here.
-				WaitHandle.WaitAll(container.ToArray());
+				// EndInvoke waits for each call in turn; once all have ended, the first exception
+				// thrown inside a call is passed on.
+				Exception error = null;
+				foreach (IAsyncResult result in results) {
+					try {
+						action.EndInvoke(result);
+					} catch (Exception e) {
+						if (error == null) {
+							error = e;
+						}
+					}
+				}
+				if (error != null) {
+					throw error;
+				}
 			}
 		}
 	}

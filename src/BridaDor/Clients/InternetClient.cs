@@ -75,8 +75,8 @@ namespace BridaDor.Clients {
 					this.LoadRootPage();
 				}
 				// Matches link text such as >SUB (0001234).zip< with any whitespace before the
-				// name; the sub name is inserted into the pattern unescaped.
-				foreach (Match match in Regex.Matches(this._rootContent, ">\\s*" + sub + "\\s\\(\\d\\d\\d\\d\\d\\d\\d\\).zip<", RegexOptions.Singleline | RegexOptions.IgnoreCase)) {
+				// name.
+				foreach (Match match in Regex.Matches(this._rootContent, ">\\s*" + Regex.Escape(sub) + "\\s\\(\\d\\d\\d\\d\\d\\d\\d\\).zip<", RegexOptions.Singleline | RegexOptions.IgnoreCase)) {
 					string line = match.Value;
 					// Only the angle brackets, slashes and blanks at the ends are trimmed; the
 					// revision is still read from between the last pair of parentheses.
@@ -224,7 +224,7 @@ namespace BridaDor.Clients {
 				return this._cache[target];
 			}
 			string content;
-			using (StreamReader reader = new StreamReader(this.AcquireResponse(target).GetResponseStream(), Encoding.ASCII)) {
+			using (StreamReader reader = new StreamReader(this.AcquireResponse(target).GetResponseStream(), Encoding.UTF8)) {
 				content = reader.ReadToEnd();
 			}
 			if (string.IsNullOrEmpty(content)) {
