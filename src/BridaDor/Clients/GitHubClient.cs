@@ -352,7 +352,7 @@ namespace BridaDor.Clients {
 			}
 
 			// Parallel download all files
-			List<WaitHandle> dbg = new List<WaitHandle>();
+			List<IAsyncResult> dbg = new List<IAsyncResult>();
 			// Files of one directory download at the same time, each on its own delegate call, and
 			// this returns only after all have finished.
 			this.ParallelFileDownload(dbg, files, delegate(string filename) {
@@ -386,19 +386,16 @@ namespace BridaDor.Clients {
 			return Path.GetFullPath(path).StartsWith(root, StringComparison.OrdinalIgnoreCase);
 		}
 
-		private void ParallelFileDownload(List<WaitHandle> container, List<string> files, Action<string> action) {
+		private void ParallelFileDownload(List<IAsyncResult> container, List<string> files, Action<string> action) {
 			if (files.Count > 0) {
 				container.Clear();
-				List<IAsyncResult> results = new List<IAsyncResult>();
 				foreach (string file in files) {
-					IAsyncResult result = action.BeginInvoke(file, null, null);
-					results.Add(result);
-					container.Add(result.AsyncWaitHandle);
+					container.Add(action.BeginInvoke(file, null, null));
 				}
 				// EndInvoke waits for each call in turn; once all have ended, the first exception
 				// thrown inside a call is passed on.
 				Exception error = null;
-				foreach (IAsyncResult result in results) {
+				foreach (IAsyncResult result in container) {
 					try {
 						action.EndInvoke(result);
 					} catch (Exception e) {
