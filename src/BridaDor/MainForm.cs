@@ -257,14 +257,14 @@ namespace BridaDor
 						}
 		}
 
-		private void CheckInstalledMacros1(LogFile logFile, string pathUserFiles)
+		private void MarkIncompleteInstallations(LogFile logFile, string pathUserFiles)
 		{
 			foreach (var installation in logFile.Installations) {
 				foreach (var folder in installation.FolderList) if (!Directory.Exists(Path.Combine(pathUserFiles, folder))) { installation.Revision = -1; break; }
 			}
 		}
 
-		private void CheckInstalledMacros2(LogFile logFile, string pathUserFiles)
+		private void ReportIncompleteInstallations(LogFile logFile, string pathUserFiles)
 		{
 			bool isChanged = false;
 			List<string> messedUpNames = null;
@@ -559,7 +559,7 @@ namespace BridaDor
 				do {
 					progressAction = ProgressAction.ContinueNormal;
 					if (!_cancelled) logFile = LoadLogFile(pathSwitchFiles);
-					if (!_cancelled) CheckInstalledMacros1(logFile, pathUserFiles);
+					if (!_cancelled) MarkIncompleteInstallations(logFile, pathUserFiles);
 
 					if (!_cancelled) { if (repoClient != null) { repoClient.Dispose(); repoClient = null; }
 						InvokeAppendLine("connecting to server...");
@@ -589,7 +589,7 @@ namespace BridaDor
 						if (!_cancelled) CleanUpDstMacroFolders(logFile, pathUserFiles, pathSwitchFiles, ref noChanges, isBrireraRunning);
 						if (!_cancelled) TransferMacroFolders(logFile, pathUserFiles, pathSwitchFiles, ref noChanges);
 						if (!_cancelled) LogMacroUse(logFile);
-						if (!_cancelled) CheckInstalledMacros2(logFile, pathUserFiles);
+						if (!_cancelled) ReportIncompleteInstallations(logFile, pathUserFiles);
 						if (!_cancelled) UpdateMainPanelTitle(pathUserFiles, ref noChanges, isBrireraRunning);
 					}
 				}
@@ -619,7 +619,7 @@ namespace BridaDor
 
 		private static void StaticShowException(Exception e)
 		{
-			foreach (var form in Application.OpenForms.OfType<Form>().Where(x => x is MainForm)) ((MainForm)form).ShowException(e);
+			foreach (var form in Application.OpenForms.OfType<MainForm>()) form.ShowException(e);
 		}
 
 		public static void CreateShortcut(string name, string description, string arguments = null)
