@@ -316,31 +316,31 @@ namespace BridaDor.Clients {
 			List<string> files = new List<string>();
 			int pos = 0;
 			while (true) {
-				int begDiv = rootContent.IndexOf("<tr>", pos);
-				int endDiv = rootContent.IndexOf("</tr>", pos);
-				if (begDiv == -1 || endDiv == -1) {
+				int begRow = rootContent.IndexOf("<tr>", pos);
+				int endRow = rootContent.IndexOf("</tr>", pos);
+				if (begRow == -1 || endRow == -1) {
 					break;
 				}
-				string div = rootContent.Substring(begDiv, endDiv - begDiv);
+				string row = rootContent.Substring(begRow, endRow - begRow);
 				// Rows carrying the icon-directory marker are subdirectories; every other row with
 				// a title is taken as a file.
-				bool divIsDirectory = div.IndexOf("icon-directory") != -1;
-				Match anchorMatch = Regex.Match(div, "title=\"[A-Za-z0-9%._\\+\\-\\s]+\"", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+				bool rowIsDirectory = row.IndexOf("icon-directory") != -1;
+				Match anchorMatch = Regex.Match(row, "title=\"[A-Za-z0-9%._\\+\\-\\s]+\"", RegexOptions.Singleline | RegexOptions.IgnoreCase);
 				if (anchorMatch.Success) {
-					string entry = div.Substring(anchorMatch.Index, anchorMatch.Length);
+					string entry = row.Substring(anchorMatch.Index, anchorMatch.Length);
 					entry = entry.Substring("title=\"".Length);
 					entry = entry.Substring(0, entry.Length - 1);
-					if (divIsDirectory) {
+					if (rowIsDirectory) {
 						directories.Add(entry);
 					} else {
 						files.Add(entry);
 					}
 				}
-				pos = endDiv + 1;
+				pos = endRow + 1;
 			}
 
 			// recursively download child directories and files
-			float dirStep = (float)(right - left) / directories.Count;
+			float dirStep = (right - left) / directories.Count;
 			for (int i = 0; i < directories.Count; ++i) {
 				string name = directories[i];
 				// Names come from a remote page, so each resolved path must stay under dst, which
@@ -352,10 +352,10 @@ namespace BridaDor.Clients {
 			}
 
 			// Parallel download all files
-			List<IAsyncResult> dbg = new List<IAsyncResult>();
+			List<IAsyncResult> downloads = new List<IAsyncResult>();
 			// Files of one directory download at the same time, each on its own delegate call, and
 			// this returns only after all have finished.
-			this.ParallelFileDownload(dbg, files, delegate(string filename) {
+			this.ParallelFileDownload(downloads, files, delegate(string filename) {
 				string target = GetRawFileAddress(src + filename);
 				string savePath = Path.Combine(dst, filename);
 				if (!IsInsideDirectory(dst, savePath)) {
