@@ -9,7 +9,7 @@ namespace BridaDor
 		#region Fields
 
 		private LogFile _logFile;
-		private Action _unistallAll;
+		private Action _uninstallAll;
 		private MacroInfo _selectedMacro = null;
 		private TreeNode _lastToolTipNode = null;
 		private ProgressAction _progressAction = ProgressAction.ContinueNormal;
@@ -34,17 +34,17 @@ namespace BridaDor
 		/// Takes the log for install and selection state and the action run when the user removes
 		/// all macros. Either list may hold several revisions per name.
 		/// </summary>
-		public SelectMacroForm(LogFile logFile, Action unistallAll,
+		public SelectMacroForm(LogFile logFile, Action uninstallAll,
 			IEnumerable<KeyValuePair<string, List<MacroInfo>>> localMacros, 
 			IEnumerable<KeyValuePair<string, List<MacroInfo>>> remoteMacros )
 		{
 			if( logFile == null )
 				throw new ArgumentNullException();
-			if( unistallAll == null )
+			if( uninstallAll == null )
 				throw new ArgumentNullException();
 
 			this._logFile = logFile;
-			this._unistallAll = unistallAll;
+			this._uninstallAll = uninstallAll;
 
 			this.InitializeComponent();
 
@@ -134,7 +134,7 @@ namespace BridaDor
 
 		private void SelectRepositoryClick( object sender, EventArgs e )
 		{
-			using( var form = new SelectRepositoryForm( this._unistallAll ) )
+			using( var form = new SelectRepositoryForm( this._uninstallAll ) )
 			{
 				form.ShowDialog( this );
 				// A new repository ends this dialog with no macro chosen. The caller reads

@@ -11,16 +11,16 @@ namespace BridaDor
     class SelectRepositoryForm : Form
     {
         private string _defaultRemotePath;
-        private Action _unistallAll;
+        private Action _uninstallAll;
         private ProgressAction _progressAction;
 
         public ProgressAction ProgressAction { get { return _progressAction; } }
 
-        public SelectRepositoryForm(Action unistallAll)
+        public SelectRepositoryForm(Action uninstallAll)
         {
-            if (unistallAll == null)
+            if (uninstallAll == null)
                 throw new ArgumentNullException();
-            _unistallAll = unistallAll;
+            _uninstallAll = uninstallAll;
             _progressAction = ProgressAction.ContinueNormal;
             InitializeComponent();
 
@@ -184,7 +184,7 @@ namespace BridaDor
                 remotePathsList.Insert(0, remotePath);
             }
             remotePaths = string.Join(";", remotePathsList.ToArray());
-            _unistallAll();
+            _uninstallAll();
             switch (type)
             {
                 case ClientType.Filesystem:
