@@ -125,14 +125,14 @@ namespace BridaDor.Clients
                 // MacroInfo.Comparison is used.
                 if (revision == Int64.MaxValue)
                 {
-                    List<MacroInfo> mis = GetRevisions(sub);
+                    List<MacroInfo> revisions = GetRevisions(sub);
                     if (ErrorOccurred)
                         return;
-                    if (mis.Count == 0)
+                    if (revisions.Count == 0)
                         throw new Exception(String.Format("no revisions for {0} macros found", sub));
 
-                    mis.Sort(MacroInfo.Comparison);
-                    revision = mis[0].Revision;
+                    revisions.Sort(MacroInfo.Comparison);
+                    revision = revisions[0].Revision;
                 }
 
                 string macro_path = Path.Combine(_targetPath, MacroInfo.GetDirectoryName(sub, revision));
