@@ -8,7 +8,7 @@ namespace BridaDor
     /// <summary>
     /// Wraps the shell call that resolves per-user and all-users folder paths from CSIDL numbers.
     /// </summary>
-    [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1060:MoveP/InvokesToNativeMethodsClass", Justification="Workaround for a VS2005 compiler bug.")]
+    [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Design", "CA1060:MovePInvokesToNativeMethodsClass", Justification="Workaround for a VS2005 compiler bug.")]
     static class SpecialFolder 
     {
 	    private const int CSIDL_DESKTOP = 0;            // desktop folder
